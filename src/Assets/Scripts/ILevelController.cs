@@ -1,0 +1,6 @@
+public interface ILevelController
+{
+    int GetLevelIndex();
+    void StartGame();
+    bool ResumeGame();
+}
