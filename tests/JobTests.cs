@@ -121,8 +121,6 @@ public class JobTests
     public void ArenaMenuStartsTrialsPostsScoresAndRefillsByAd()
     {
         var scene = Play.Start("color", false);
-        Advertisement.SetReady("arenaRefill", ShowResult.Finished);
-        scene.Step();
         Assert.True(Play.Shows(scene, "WelcomeText"));
         foreach (var start in new[] { "Start3", "Start2", "Start1" })
         {
@@ -136,6 +134,10 @@ public class JobTests
         Assert.Contains("score 1 to ColorChangeBoard", Host.Asked);
         Assert.Equal(3, GameController.instance.GetXpScore());
         Assert.True(Play.Shows(scene, "ScoreAndRankPanel"));
+        // The refill ad loads only after the menu showed its button.
+        Assert.True(Play.Shows(scene, "ArenaWatchAd(faded)"));
+        Advertisement.SetReady("arenaRefill", ShowResult.Finished);
+        scene.Step();
         scene.Tap("ArenaWatchAd");
         scene.Wait(0.5f);
         Assert.Equal(3, GameController.instance.GetArenaTrialNum());

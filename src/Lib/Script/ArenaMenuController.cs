@@ -35,7 +35,7 @@ public class ArenaMenuController : MonoBehaviour
 
     void Update()
     {
-        if (isFirstUpdate || lastCheckedArenaTrialNum != GameController.instance.GetArenaTrialNum())
+        if (isFirstUpdate || lastCheckedArenaTrialNum != GameController.instance.GetArenaTrialNum() || (watchAdButton.activeSelf && !isWatchAdButtonClickable))
         {
             isFirstUpdate = false;
             lastCheckedArenaTrialNum = GameController.instance.GetArenaTrialNum();
