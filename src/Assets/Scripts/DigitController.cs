@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Diagnostics.CodeAnalysis;
 
 public class DigitController : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Analytics;
-using System.Diagnostics.CodeAnalysis;
 
 public class FixedTimeLevelControl : MonoBehaviour, ILevelController
 {

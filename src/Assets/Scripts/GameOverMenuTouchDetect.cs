@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
-using System.Diagnostics.CodeAnalysis;
 
 public class GameOverMenuTouchDetect : MonoBehaviour
 {
