@@ -111,8 +111,7 @@ public class ButtonController : MonoBehaviour
                 return tmpResPosCode;
             }
             Touch touch = this.touchRes[0];
-            TouchPhase touchPhase = touch.phase;
-            switch (touchPhase)
+            switch (touch.phase)
             {
                 case TouchPhase.Began:
                 case TouchPhase.Ended:

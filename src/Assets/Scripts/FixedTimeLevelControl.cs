@@ -88,11 +88,9 @@ public class FixedTimeLevelControl : MonoBehaviour, ILevelController
         float nuggetSpawnPositionY = transform.position.y + this.nuggetSpawnPositionY;
         for (int i = 0; i < nuggetNum; i++)
         {
-            {
-                GameObject go = Instantiate<GameObject>(nuggetPrefab, new Vector3(nuggetPositionX, nuggetSpawnPositionY, 0f), Quaternion.identity);
-                go.transform.parent = this.transform;
-                nuggetEntities[i] = go.GetComponent<NuggetEntity>();
-            }
+            GameObject go = Instantiate(nuggetPrefab, new Vector3(nuggetPositionX, nuggetSpawnPositionY, 0f), Quaternion.identity);
+            go.transform.parent = this.transform;
+            nuggetEntities[i] = go.GetComponent<NuggetEntity>();
             nuggetPositionX = nuggetPositionX + spriteWidth + gapBetweenNuggets;
         }
     }
@@ -116,16 +114,15 @@ public class FixedTimeLevelControl : MonoBehaviour, ILevelController
 
     public void StartGame()
     {
-        if (getBestScoreHandler.Invoke() > 0)
+        if (getBestScoreHandler() > 0)
         {
-            AnalyticsResult analyticsResult;
-            analyticsResult = Analytics.CustomEvent("GamePlay", new Dictionary<string, object>
-        {
-            { "LevelNum", "Level" + levelIndex },
-            { "LevelBestScore", getBestScoreHandler.Invoke() },
-            { "PlayMode", GameController.instance.isInPractiseMode ? "Practise" : "Arena" },
-            { "OverallXP", GameController.instance.GetXpScore() },
-        });
+            Analytics.CustomEvent("GamePlay", new Dictionary<string, object>
+            {
+                { "LevelNum", "Level" + levelIndex },
+                { "LevelBestScore", getBestScoreHandler() },
+                { "PlayMode", GameController.instance.isInPractiseMode ? "Practise" : "Arena" },
+                { "OverallXP", GameController.instance.GetXpScore() },
+            });
         }
 		Reset();
         isGameRunning = true;
@@ -141,7 +138,7 @@ public class FixedTimeLevelControl : MonoBehaviour, ILevelController
         buttonController.Reset();
         scoreController.Reset();
         progressController.Reset();
-        bestPractiseScore = getBestScoreHandler.Invoke();
+        bestPractiseScore = getBestScoreHandler();
         if (!GameController.instance.isInPractiseMode)
         {
             GameController.instance.GetUserBestScoresFromLeaderBoard(levelIndex, bestLeaderBoardScores);
@@ -183,9 +180,9 @@ public class FixedTimeLevelControl : MonoBehaviour, ILevelController
     {
         progressController.Pause();
         int currentScore = scoreController.GetCurrentScore();
-        if (currentScore > getBestScoreHandler.Invoke())
+        if (currentScore > getBestScoreHandler())
         {
-            setBestScoreHandler.Invoke(currentScore);
+            setBestScoreHandler(currentScore);
         }
         isGameRunning = false;
         buttonController.Reset();
@@ -252,11 +249,11 @@ public class FixedTimeLevelControl : MonoBehaviour, ILevelController
             int posCode = buttonController.FindPosCodeForTouchedButtons();
             switch (posCode)
             {
-                case 1:
-                case 2:
-                case 3:
-                case 4:
-                case 5:
+                case ButtonController.POS_CODE_LEFT:
+                case ButtonController.POS_CODE_UP:
+                case ButtonController.POS_CODE_RIGHT:
+                case ButtonController.POS_CODE_DOWN:
+                case ButtonController.POS_CODE_MID:
                     buttonController.PlayTappedAnimation(posCode);
                     if (buttonSpriteIds[posCode - 1] == nuggetEntities[currentNuggetIndex].GetId())
                     {
